@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using UnityEngine;
+using System.Linq;
+
+public class CooldownManager : MonoBehaviour
+{
+    public static CooldownManager Instance;
+    private List<Ability> abilitiesOnCooldown = new List<Ability>();
+
+    /// <summary>
+    /// Keeps the first instance across scene loads; any later copy destroys its whole GameObject.
+    /// </summary>
+    void Awake()
+    {
+        if (Instance == null)
+        {
+            Instance = this;
+            DontDestroyOnLoad(gameObject);
+        }
+        else
+        {
+            Destroy(gameObject);
+        }
+    }
+
+
+    void Update()
+    {
+        // Drops abilities whose assets were destroyed before any of them are read.
+        abilitiesOnCooldown = abilitiesOnCooldown.Where(item => item != null).ToList();
+
+        for (int i = 0; i < abilitiesOnCooldown.Count; i++)
+        {
+            // An ability with no player reference is frozen: neither duration nor cooldown counts
+            // down.
+            if (abilitiesOnCooldown[i].playerRef == null) { continue; }
+            abilitiesOnCooldown[i].duration -= Time.deltaTime;
+            abilitiesOnCooldown[i].currentCooldown -= Time.deltaTime;
+
+            // Fills the icon from 0 to 1 over maxCooldown seconds, e.g. 4 s adds 0.25 per second;
+            // maxCooldown of zero gives an infinite step.
+            abilitiesOnCooldown[i].abilityIcon.fillAmount += (1.0f / abilitiesOnCooldown[i].maxCooldown) * Time.deltaTime;
+            if (abilitiesOnCooldown[i].abilityIcon.fillAmount <= 0.0f)
+            {
+                abilitiesOnCooldown[i].abilityIcon.fillAmount = 0.0f;
+            }
+
+            // Duration keeps falling below zero, so the matching End call repeats every frame
+            // until the cooldown finishes.
+            if (abilitiesOnCooldown[i].duration <= 0)
+            {
+                if (abilitiesOnCooldown[i].mType == Ability.AbilityType.DASH)
+                {
+                    abilitiesOnCooldown[i].playerRef.GetComponent<Player>().EndDashAbility();
+                }
+
+                else if(abilitiesOnCooldown[i].mType == Ability.AbilityType.SPECTRAL)
+                {
+                    abilitiesOnCooldown[i].playerRef.GetComponent<Player>().EndSpectral();
+                }
+                else if(abilitiesOnCooldown[i].mType == Ability.AbilityType.ZENITH)
+                {
+                    abilitiesOnCooldown[i].playerRef.GetComponent<Player>().EndZenith();
+                }
+                
+            }
+
+            if (abilitiesOnCooldown[i].currentCooldown <= 0)
+            {
+                abilitiesOnCooldown[i].currentCooldown = 0;
+                abilitiesOnCooldown[i].abilityIcon.fillAmount = 1.0f;
+                // Removing at index i shifts the next ability into slot i, and it waits until next
+                // frame for its update.
+                abilitiesOnCooldown.Remove(abilitiesOnCooldown[i]);
+            }
+           
+        }
+    }
+
+    public void StartCooldown(Ability ability)
+    {
+        // An ability already on cooldown is not restarted, so its timers and icon keep their
+        // progress.
+        if (!abilitiesOnCooldown.Contains(ability))
+        {
+            ability.currentCooldown = ability.maxCooldown;
+            ability.duration = ability.maxDuration;
+            ability.abilityIcon.fillAmount = 0.0f;
+            abilitiesOnCooldown.Add(ability);
+        }
+    }
+
+    /// <summary>
+    /// Fills every icon but leaves currentCooldown untouched, so IsReady can still return false.
+    /// </summary>
+    public void Reset()
+    {
+        foreach(Ability item in abilitiesOnCooldown)
+        {
+            item.abilityIcon.fillAmount = 1.0f;
+        }
+
+        abilitiesOnCooldown.Clear();
+    }
+}
