@@ -200,11 +200,12 @@ public class HUDHandler : MonoBehaviour
     /// </summary>
     protected void UpdateElementLevels()
     {
-        // Indexed by the Element enum, so its values must stay in 0 to 3 to match the four slots.
-        mElementsTransform.Find("AirLevel").GetComponentInChildren<TextMeshProUGUI>().text = mLevels[(int)Actor.Element.AIR].ToString();
-        mElementsTransform.Find("EarthLevel").GetComponentInChildren<TextMeshProUGUI>().text = mLevels[(int)Actor.Element.EARTH].ToString();
-        mElementsTransform.Find("FireLevel").GetComponentInChildren<TextMeshProUGUI>().text = mLevels[(int)Actor.Element.FIRE].ToString();
-        mElementsTransform.Find("WaterLevel").GetComponentInChildren<TextMeshProUGUI>().text = mLevels[(int)Actor.Element.WATER].ToString();
+        // Element starts with DEFAULT = 0, so each slot is the element's value less one: AIR 0 to
+        // WATER 3, the indices Player hands to UpdateLevelIndex.
+        mElementsTransform.Find("AirLevel").GetComponentInChildren<TextMeshProUGUI>().text = mLevels[(int)Actor.Element.AIR - 1].ToString();
+        mElementsTransform.Find("EarthLevel").GetComponentInChildren<TextMeshProUGUI>().text = mLevels[(int)Actor.Element.EARTH - 1].ToString();
+        mElementsTransform.Find("FireLevel").GetComponentInChildren<TextMeshProUGUI>().text = mLevels[(int)Actor.Element.FIRE - 1].ToString();
+        mElementsTransform.Find("WaterLevel").GetComponentInChildren<TextMeshProUGUI>().text = mLevels[(int)Actor.Element.WATER - 1].ToString();
     }
 
     protected void UpdateLifeForceMeter()

@@ -97,7 +97,8 @@ namespace UnityEngine
         internal static void LogException(Exception e)
         {
             error_count++;
-            Print("[error] " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+            string[] trace = (e.StackTrace ?? "").Split('\n');
+            Print("[error] " + e.GetType().Name + ": " + e.Message + "\n" + string.Join("\n", trace.Take(4)));
         }
 
         // ---------------------------------------------------------------- frames
@@ -167,6 +168,18 @@ namespace UnityEngine
                 }
             }
             routines.RemoveAll(r => r.done || !Alive(r));
+            DestroyDue();
+            if (pending_scene >= 0)
+            {
+                int index = pending_scene;
+                pending_scene = -1;
+                LoadSceneNow(index);
+                DestroyDue();
+            }
+        }
+
+        private static void DestroyDue()
+        {
             for (int pass = 0; pass < 10; pass++)
             {
                 var due = doomed.Where(d => d.due <= time + 1e-6).ToList();
@@ -179,12 +192,6 @@ namespace UnityEngine
                 {
                     DestroyNow(d.obj);
                 }
-            }
-            if (pending_scene >= 0)
-            {
-                int index = pending_scene;
-                pending_scene = -1;
-                LoadSceneNow(index);
             }
         }
 
