@@ -69,9 +69,9 @@ public class Flamma : Player
 
     protected override void OnTriggerEnter2D(Collider2D other)
     {
-        // Matches the effect by name, while the other handlers match by effect_name; both must
-        // agree for the bash to work through triggers.
-        if (other.tag == "Enemy" && effect_data.Find(x => x.name == "Bash") != null)
+        // Matches the effect by effect_name, as the other handlers do; the applied effect is a
+        // clone named "Bash(Clone)", so its name would never match.
+        if (other.tag == "Enemy" && effect_data.Find(x => x.effect_name == "Bash") != null)
         {
             other.GetComponent<Enemy>().ApplyDamage(spectral_ability.mDamage, null);
             // The knockback direction is the player's world position normalized, not the vector

@@ -274,6 +274,7 @@ public class LevelGenerator : MonoBehaviour
                     }
                 }
 
+                PickSacrificeRoom();
                 StartCoroutine(PickBossRoom());
                 // Rerolling is allowed only once a full layout has finished; Loop and PickBossRoom
                 // check this flag.
