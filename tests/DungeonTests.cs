@@ -1,0 +1,122 @@
+using System.Linq;
+using Cinemachine;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static PlayExtensions;
+
+/// <summary>
+/// Jobs 3, 4, 5 and 16: the generated level, rerolling it, walking through it and its bosses.
+/// </summary>
+public class DungeonTests
+{
+    private static Room[] Rooms() => LevelGenerator.Instance.mRoomList.Where(r => r != null).Distinct().Select(r => r.GetComponent<Room>()).ToArray();
+
+    [Fact]
+    public void LevelGrowsFromTheStarterRoomWithOneSacrificeAndOneBossRoom()
+    {
+        Play.Boot(1);
+        SceneManager.LoadScene(2);
+        Play.Wait(3f);
+        Assert.IsType<Miyamoto>(Player.instance);
+        LevelGenerator generator = LevelGenerator.Instance;
+        Room[] rooms = Rooms();
+        Assert.Equal(Room.RoomType.STARTER, generator.mRoomDictionary[Vector2.zero].GetComponent<Room>().mType);
+        Assert.Equal(Play.Get<int>(generator, "roomsToBe") + 1, rooms.Length);
+        Assert.Single(rooms, r => r.mType == Room.RoomType.BOSS);
+        Room sacrifice = Assert.Single(rooms, r => r.mType == Room.RoomType.SACRIFICE);
+        Assert.Same(sacrifice.gameObject, generator.mRoomDictionary[sacrifice.mUpperLeftCoord]);
+        Assert.Empty(GameObject.FindGameObjectsWithTag("Dud"));
+        foreach (Room room in rooms.Where(r => r.mType <= Room.RoomType.REGULAR))
+        {
+            Assert.True(room.neighbor_count >= 1);
+            Door[] doors = Tree(room.transform).Select(t => t.GetComponent<Door>()).Where(d => d != null && !d.is_spawner).ToArray();
+            Assert.NotEmpty(doors);
+            Assert.All(doors, d => Assert.Contains(Tree(d.transform), t => t.GetComponent<DoorLight>() != null));
+        }
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void RerollShowsTheNoticeAndBuildsANewPlayerAndLevelOnceFinished()
+    {
+        Player first = Play.StartRun();
+        GameObject[] old_rooms = LevelGenerator.Instance.mRoomList.ToArray();
+        Play.Press("Reroll");
+        Assert.True(HUDHandler.Instance.notice.activeSelf);
+        Play.Wait(0.02f);
+        Player second = Player.instance;
+        Assert.True(first == null && second != null);
+        Play.Press("Reroll");
+        Assert.Contains("Cannot yet reroll.", Engine.log);
+        Play.Wait(2f);
+        Assert.Same(second, Player.instance);
+        Assert.All(old_rooms, r => Assert.True(r == null));
+        Assert.True(LevelGenerator.Instance.CanBeRerolled());
+        Assert.Equal(Play.Get<int>(LevelGenerator.Instance, "roomsToBe") + 1, Rooms().Length);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void WalkingIntoARoomConfinesTheCameraAndWakesItsEnemies()
+    {
+        Player player = Play.StartRun();
+        LevelGenerator generator = LevelGenerator.Instance;
+        Vector2 dir = new[] { new Vector2(1, 0), new Vector2(-1, 0), new Vector2(0, 1), new Vector2(0, -1) }
+            .First(d => generator.mRoomDictionary.ContainsKey(d) && generator.mRoomDictionary[d].transform.Find("Enemy Spawns") != null);
+        Room room = generator.mRoomDictionary[dir].GetComponent<Room>();
+        Transform spawns = room.transform.Find("Enemy Spawns");
+        Assert.False(spawns.gameObject.activeSelf);
+
+        float distance = dir.x != 0 ? 18f : 12f;
+        Play.Press("Movement", dir.x, dir.y);
+        Play.Wait(distance / 6f);
+        Play.Release("Movement");
+        Assert.Equal(distance, Vector2.Distance(Vector2.zero, player.transform.position), 0);
+        Assert.Same(room.GetComponent<Collider2D>(), player.mVirtualCam.GetComponent<CinemachineConfiner>().m_BoundingShape2D);
+        Assert.True(spawns.gameObject.activeInHierarchy);
+        Assert.All(spawns.Cast<Transform>(), s => Assert.Equal(2, s.Cast<Transform>().Count(e => e.GetComponent<Enemy>() != null && e.gameObject.activeInHierarchy)));
+
+        Play.Press("Movement", -dir.x, -dir.y);
+        Play.Wait(distance / 6f);
+        Assert.False(spawns.gameObject.activeSelf);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void BossRoomHoldsTheSlimeAndSpawnsTheNecromancerWhoseDeathOpensTheLooper()
+    {
+        Player player = Play.StartRun(0, 3);
+        Play.SetStat(player, Actor.StatType.LIFEFORCE, 100000f);
+        Room boss_room = Assert.Single(Rooms(), r => r.mType == Room.RoomType.BOSS);
+        BossSlime slime = Tree(boss_room.transform).Select(t => t.GetComponent<BossSlime>()).Single(s => s != null);
+        Slider bar = HUDHandler.Instance.transform.Find("BossHealthBar(Clone)").GetComponent<Slider>();
+        Assert.Equal(60f, bar.maxValue);
+
+        player.transform.position = boss_room.transform.position + new Vector3(0, -6, 0);
+        Play.Wait(0.1f);
+        Necromancer necro = boss_room.GetComponentInChildren<Necromancer>();
+        Assert.NotNull(necro);
+        Assert.True(slime.gameObject.activeInHierarchy);
+        Assert.False(boss_room.transform.Find("Looper").gameObject.activeSelf);
+        float start = Vector2.Distance(necro.transform.position, player.transform.position);
+        bool homing = false, scattered = false, spawned = false;
+        for (int i = 0; i < 600 && !(homing && scattered && spawned); i++)
+        {
+            Play.Wait(0.1f);
+            homing |= Count("Necro Homing(Clone)") > 0;
+            scattered |= Count("Necro Bolt(Clone)") > 0;
+            spawned |= Count("Slime(Clone)(Clone)") > 0 || Count("Slime(Clone)") > 0;
+            Play.SetStat(player, Actor.StatType.LIFEFORCE, 100000f);
+        }
+        Assert.True(homing && scattered && spawned, $"homing {homing}, scattered {scattered}, spawned {spawned}");
+        Assert.True(Vector2.Distance(necro.transform.position, player.transform.position) < start);
+
+        Play.SetStat(necro, Actor.StatType.LIFEFORCE, 0f);
+        Play.Wait(0.02f);
+        Assert.InRange(Count("Soul Orb(Clone)"), 2, 4);
+        Assert.True(boss_room.transform.Find("Looper").gameObject.activeSelf);
+        Play.NoErrors();
+    }
+}
