@@ -90,6 +90,7 @@ namespace UnityEngine
 
         internal static void Print(string line)
         {
+            line = line ?? "Null";
             log.Add(line);
             output?.Invoke(line);
         }

@@ -107,7 +107,7 @@ public class DungeonTests
             Play.Wait(0.1f);
             homing |= Count("Necro Homing(Clone)") > 0;
             scattered |= Count("Necro Bolt(Clone)") > 0;
-            spawned |= Count("Slime(Clone)(Clone)") > 0 || Count("Slime(Clone)") > 0;
+            spawned |= Count("Slime(Clone)") > 0;
             Play.SetStat(player, Actor.StatType.LIFEFORCE, 100000f);
         }
         Assert.True(homing && scattered && spawned, $"homing {homing}, scattered {scattered}, spawned {spawned}");

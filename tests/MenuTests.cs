@@ -14,6 +14,22 @@ public class MenuTests
 {
     private static int Scene() => SceneManager.GetActiveScene().buildIndex;
 
+    /// <summary>
+    /// Back at the menu after quitting a run, a new run generates a new level with a live player.
+    /// </summary>
+    private static void NewRunFromTheMenu()
+    {
+        Assert.Equal(0, Scene());
+        Program.Click("Main Menu", "next_scene");
+        Play.Wait(1.1f);
+        Program.Click("Character Selection", "next_scene");
+        Play.Wait(3f);
+        Assert.True(LevelGenerator.Instance != null && LevelGenerator.Instance.CanBeRerolled());
+        Assert.True(Player.instance.gameObject.activeInHierarchy);
+        Assert.Equal(1f, Time.timeScale);
+        Play.NoErrors();
+    }
+
     [Fact]
     public void MainMenuPlaysMusicStartsTheSelectionAndQuits()
     {
@@ -98,15 +114,8 @@ public class MenuTests
         Play.Wait(0.1f);
         Program.Click("Menus", "QuitGame");
         Play.Wait(1.1f);
-        Assert.Equal(0, Scene());
         Assert.True(generator == null && Player.instance == null && HUDHandler.Instance == null);
-        Program.Click("Main Menu", "next_scene");
-        Play.Wait(1.1f);
-        Program.Click("Character Selection", "next_scene");
-        Play.Wait(3f);
-        Assert.True(LevelGenerator.Instance != null && LevelGenerator.Instance.CanBeRerolled());
-        Assert.True(Player.instance.gameObject.activeInHierarchy);
-        Play.NoErrors();
+        NewRunFromTheMenu();
     }
 
     [Fact]
@@ -128,14 +137,7 @@ public class MenuTests
         Play.Press("Pause");
         Program.Click("Menus", "QuitGame");
         Play.Wait(1.1f);
-        Assert.Equal(0, Scene());
-        Program.Click("Main Menu", "next_scene");
-        Play.Wait(1.1f);
-        Program.Click("Character Selection", "next_scene");
-        Play.Wait(3f);
-        Assert.True(LevelGenerator.Instance.CanBeRerolled());
-        Assert.Equal(1f, Time.timeScale);
-        Play.NoErrors();
+        NewRunFromTheMenu();
     }
 
     [Fact]
