@@ -200,7 +200,7 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>()
         {
-            for (Transform t = transform; !(t is null); t = t.m_parent)
+            for (Transform t = transform; !(t is null) && activeInHierarchy; t = t.m_parent)
             {
                 T found = t.m_go.GetComponent<T>();
                 if (found != null)

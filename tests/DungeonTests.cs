@@ -116,7 +116,11 @@ public class DungeonTests
         Play.SetStat(necro, Actor.StatType.LIFEFORCE, 0f);
         Play.Wait(0.02f);
         Assert.InRange(Count("Soul Orb(Clone)"), 2, 4);
-        Assert.True(boss_room.transform.Find("Looper").gameObject.activeSelf);
+        Transform looper = boss_room.transform.Find("Looper");
+        Assert.True(looper.gameObject.activeSelf);
+        player.transform.position = looper.position;
+        Play.Wait(1.1f);
+        Assert.Equal(3, SceneManager.GetActiveScene().buildIndex);
         Play.NoErrors();
     }
 }
