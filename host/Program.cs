@@ -113,7 +113,8 @@ namespace Host
         }
 
         /// <summary>
-        /// A UI button or event: calls method on a component of the active object.
+        /// A UI button or event: calls method on a component of the active object; "Type.Method"
+        /// picks the component where two have the method (DeathScreen and PauseMenu both quit).
         /// </summary>
         public static void Click(string obj, string method, string arg = null)
         {
@@ -122,7 +123,9 @@ namespace Host
             {
                 throw new ArgumentException("no active object " + obj);
             }
-            foreach (Component c in g.GetComponents<Component>())
+            string type = method.Contains('.') ? method.Substring(0, method.IndexOf('.')) : null;
+            method = method.Substring(method.IndexOf('.') + 1);
+            foreach (Component c in g.GetComponents<Component>().Where(x => type == null || x.GetType().Name == type))
             {
                 MethodInfo m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
                     .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));

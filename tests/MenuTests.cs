@@ -27,6 +27,7 @@ public class MenuTests
         Assert.True(LevelGenerator.Instance != null && LevelGenerator.Instance.CanBeRerolled());
         Assert.True(Player.instance.gameObject.activeInHierarchy);
         Assert.Equal(1f, Time.timeScale);
+        Assert.False(PauseMenu.is_paused);
         Play.NoErrors();
     }
 
@@ -101,7 +102,7 @@ public class MenuTests
         Play.SetStat(player, Actor.StatType.LIFEFORCE, 0f);
         Play.Wait(0.1f);
         GameObject first_room = LevelGenerator.Instance.mRoomList[1];
-        Program.Click("Menus", "PlayAgain");
+        Program.Click("Menus", "DeathScreen.PlayAgain");
         Play.Wait(2f);
         Assert.Equal(1f, Time.timeScale);
         Assert.True(player == null);
@@ -112,7 +113,7 @@ public class MenuTests
         LevelGenerator generator = LevelGenerator.Instance;
         Play.SetStat(Player.instance, Actor.StatType.LIFEFORCE, 0f);
         Play.Wait(0.1f);
-        Program.Click("Menus", "QuitGame");
+        Program.Click("Menus", "DeathScreen.QuitGame");
         Play.Wait(1.1f);
         Assert.True(generator == null && Player.instance == null && HUDHandler.Instance == null);
         NewRunFromTheMenu();
@@ -135,7 +136,7 @@ public class MenuTests
         Assert.False(pause.activeSelf);
 
         Play.Press("Pause");
-        Program.Click("Menus", "QuitGame");
+        Program.Click("Menus", "PauseMenu.QuitGame");
         Play.Wait(1.1f);
         NewRunFromTheMenu();
     }
