@@ -124,8 +124,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => parameters[name] = value;
         public void SetBool(string name, bool value) => parameters[name] = value;
         public void SetTrigger(string name) => parameters[name] = true;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
 
         internal void Tick()
         {

@@ -387,8 +387,6 @@ namespace UnityEngine
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
 
-        public int GetSiblingIndex() => m_parent is null ? 0 : m_parent.children.IndexOf(this);
-
         /// <summary>
         /// A path of child names separated by '/'; inactive children are found too.
         /// </summary>
