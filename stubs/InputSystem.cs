@@ -33,38 +33,29 @@ namespace UnityEngine.InputSystem
         /// Sets the value of each enabled action of this name and raises performed; false when
         /// none is enabled.
         /// </summary>
-        public static bool Press(string name, object value)
+        public static bool Press(string name, object value) => Act(name, value, true);
+
+        /// <summary>
+        /// Resets the value of each enabled action of this name and raises canceled.
+        /// </summary>
+        public static bool Release(string name) => Act(name, null, false);
+
+        private static bool Act(string name, object value, bool pressed)
         {
             InputAction[] found = all.Where(a => a.enabled && a.name == name).ToArray();
             foreach (InputAction a in found)
             {
                 a.value = value;
-                Raise(a.performed, a);
+                try
+                {
+                    (pressed ? a.performed : a.canceled)?.Invoke(new CallbackContext(a));
+                }
+                catch (Exception e)
+                {
+                    Engine.LogException(e);
+                }
             }
             return found.Length > 0;
-        }
-
-        public static bool Release(string name)
-        {
-            InputAction[] found = all.Where(a => a.enabled && a.name == name).ToArray();
-            foreach (InputAction a in found)
-            {
-                a.value = null;
-                Raise(a.canceled, a);
-            }
-            return found.Length > 0;
-        }
-
-        private static void Raise(Action<CallbackContext> handlers, InputAction a)
-        {
-            try
-            {
-                handlers?.Invoke(new CallbackContext(a));
-            }
-            catch (Exception e)
-            {
-                Engine.LogException(e);
-            }
         }
 
         internal static void Clear() => all.Clear();
