@@ -15,7 +15,8 @@ namespace Host
     public static class Program
     {
         /// <summary>
-        /// A fresh start of the player: assets built, scenes registered, scene 0 loaded.
+        /// A fresh start of the player: assets built, scenes registered, scene 0 loaded and started
+        /// before any input reaches it.
         /// </summary>
         public static void Boot(Action<string> output)
         {
@@ -26,6 +27,7 @@ namespace Host
             GameAssets.Build();
             Scenes.Register();
             SceneManager.LoadScene(Scenes.MAIN_MENU);
+            Engine.Step();
             Engine.Step();
         }
 

@@ -23,10 +23,16 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => SceneAt(Engine.active_scene);
 
         /// <summary>
-        /// Happens at the end of the current frame.
+        /// Happens at the end of the current frame; an index outside the build logs an error and
+        /// keeps the current scene.
         /// </summary>
         public static void LoadScene(int sceneBuildIndex)
         {
+            if (sceneBuildIndex < 0 || sceneBuildIndex >= Engine.scenes.Count)
+            {
+                Debug.LogError("Scene with build index " + sceneBuildIndex + " couldn't be loaded because it is not in the build settings.");
+                return;
+            }
             Engine.pending_scene = sceneBuildIndex;
         }
 

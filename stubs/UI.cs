@@ -53,7 +53,13 @@ namespace TMPro
 
     public class TMP_Dropdown : Behaviour
     {
-        public int value;
+        [SerializeField] private int m_Value;
+
+        public int value
+        {
+            get => m_Value;
+            set => m_Value = value;
+        }
     }
 
     public abstract class TMP_InputValidator : ScriptableObject

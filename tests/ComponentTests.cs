@@ -57,10 +57,9 @@ public class ComponentTests
         Program.Click("Dropdown Sample", "OnButtonClick");
         TextMeshProUGUI text = Play.Find("Selection").GetComponent<TextMeshProUGUI>();
         Assert.Equal("Error: Please make a selection", text.text);
-        Play.Find("Dropdown").GetComponent<TMP_Dropdown>().value = 1;
-        Play.Find("Dropdown With Placeholder").GetComponent<TMP_Dropdown>().value = 2;
+        Program.Click("Dropdown With Placeholder", "set_value", "1");
         Program.Click("Dropdown Sample", "OnButtonClick");
-        Assert.Equal("Selected values:\n1 - 2", text.text);
+        Assert.Equal("Selected values:\n0 - 1", text.text);
         Program.Click("Menus", "CloseControls");
         Play.Press("Pause");
 

@@ -77,6 +77,8 @@ public class DungeonTests
         Assert.Same(room.GetComponent<Collider2D>(), player.mVirtualCam.GetComponent<CinemachineConfiner>().m_BoundingShape2D);
         Assert.True(spawns.gameObject.activeInHierarchy);
         Assert.All(spawns.Cast<Transform>(), s => Assert.Equal(2, s.Cast<Transform>().Count(e => e.GetComponent<Enemy>() != null && e.gameObject.activeInHierarchy)));
+        Assert.All(spawns.GetComponentsInChildren<Enemy>(), e => Assert.NotNull(e.GetComponentInChildren<Animator>().runtimeAnimatorController));
+        Assert.DoesNotContain("Animator Override could not be found.", Engine.log);
 
         Play.Press("Movement", -dir.x, -dir.y);
         Play.Wait(distance / 6f);

@@ -35,8 +35,8 @@ public class MenuTests
     public void MainMenuPlaysMusicStartsTheSelectionAndQuits()
     {
         Play.Boot();
-        Play.Wait(0.02f);
-        Assert.Contains("[audio] play Main", Engine.log);
+        Assert.Equal("[audio] play Main", Engine.log.First());
+        Assert.True(Cursor.visible);
         Program.Click("Main Menu", "next_scene");
         Assert.False(Cursor.visible);
         Play.Wait(0.9f);
@@ -153,6 +153,10 @@ public class MenuTests
         Assert.Equal(3, Scene());
         string[] names = Enumerable.Range(1, 3).Select(i => Play.Find("Option " + i).transform.Find("Evolution Name").GetComponent<TextMeshProUGUI>().text).ToArray();
         Assert.All(names, n => Assert.Contains(n, new[] { "Iron Skin", "Ember Blade", "Swift Feet" }));
+        Play.Press("NextLoop");
+        Play.Wait(1.1f);
+        Assert.Equal(1, Engine.error_count);
+        Assert.Equal(3, Scene());
 
         Program.Click("Evolution Select", "apply_evolution", "0");
         Assert.Equal(names[0] == "Iron Skin" ? 1.5f : 1f, player.mExpMod[Actor.Element.EARTH]);
@@ -164,7 +168,7 @@ public class MenuTests
         Assert.True(LevelGenerator.Instance.CanBeRerolled());
         Assert.Contains(LevelGenerator.Instance.mRoomList, r => r != null && r.GetComponent<Room>().mType == Room.RoomType.BOSS);
         Assert.True(player.mLifeDrainActive);
-        Play.NoErrors();
+        Assert.Equal(1, Engine.error_count);
     }
 
     [Fact]
