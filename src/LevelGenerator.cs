@@ -422,15 +422,15 @@ public class LevelGenerator : MonoBehaviour
     {
         Vector2 fallback_pos = new Vector2(0, 0);
         List<GameObject> possibleRooms = new List<GameObject>();
-        int cur_max = 0;
+        int cur_max = int.MinValue;
         foreach(KeyValuePair<Vector2, GameObject> p in mRoomDictionary)
         {
             Room cur = p.Value.GetComponent<Room>();
             
 
-            // cur_max starts at 0, so if every cell has x + y of 0 or less, fallback_pos stays (0,
-            // 0), the starter cell.
-            if(cur.mUpperLeftCoord.x + cur.mUpperLeftCoord.y > cur_max)
+            // cur_max starts below every x + y, and the fallback leaves out the starter and
+            // sacrifice rooms as the dead-end choice does.
+            if(cur.mUpperLeftCoord.x + cur.mUpperLeftCoord.y > cur_max && cur.mType != Room.RoomType.STARTER && cur.mType != Room.RoomType.SACRIFICE)
             {
                 cur_max = (int) (cur.mUpperLeftCoord.x + cur.mUpperLeftCoord.y);
                 fallback_pos = p.Key;

@@ -53,8 +53,8 @@ public class Room : MonoBehaviour
 
     private void Start()
     {
-        // Boss rooms are placed after generation and create no doors of their own.
-        if(mType != RoomType.BOSS)
+        // Boss and sacrifice rooms are placed after generation and create no doors of their own.
+        if(mType != RoomType.BOSS && mType != RoomType.SACRIFICE)
         {
         Door TargetDoor_c = null;
         Door PartnerDoor_c = null;

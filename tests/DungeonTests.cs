@@ -13,20 +13,33 @@ public class DungeonTests
 {
     private static Room[] Rooms() => LevelGenerator.Instance.mRoomList.Where(r => r != null).Distinct().Select(r => r.GetComponent<Room>()).ToArray();
 
-    [Fact]
-    public void LevelGrowsFromTheStarterRoomWithOneSacrificeAndOneBossRoom()
+    /// <summary>
+    /// Seed 1 takes a dead end for the boss room; the boss room's fallback would take the starter
+    /// room under seed 252 and the sacrifice room under seed 48.
+    /// </summary>
+    [Theory]
+    [InlineData(1)]
+    [InlineData(252)]
+    [InlineData(48)]
+    public void LevelGrowsFromTheStarterRoomWithOneSacrificeAndOneBossRoom(int seed)
     {
-        Play.Boot(1);
+        Play.Boot(seed);
         SceneManager.LoadScene(2);
         Play.Wait(3f);
         Assert.IsType<Miyamoto>(Player.instance);
         LevelGenerator generator = LevelGenerator.Instance;
         Room[] rooms = Rooms();
-        Assert.Equal(Room.RoomType.STARTER, generator.mRoomDictionary[Vector2.zero].GetComponent<Room>().mType);
+        Room starter = generator.mRoomDictionary[Vector2.zero].GetComponent<Room>();
+        Assert.Equal(Room.RoomType.STARTER, starter.mType);
+        Assert.Equal("StarterRoom(Clone)", starter.name);
+        Assert.Equal(starter.transform.position, Player.instance.transform.position);
         Assert.Equal(Play.Get<int>(generator, "roomsToBe") + 1, rooms.Length);
+        Assert.All(generator.mRoomList, r => Assert.True(r != null));
         Assert.Single(rooms, r => r.mType == Room.RoomType.BOSS);
         Room sacrifice = Assert.Single(rooms, r => r.mType == Room.RoomType.SACRIFICE);
         Assert.Same(sacrifice.gameObject, generator.mRoomDictionary[sacrifice.mUpperLeftCoord]);
+        Assert.All(Tree(sacrifice.transform).Where(t => t.name == "Door(Clone)"), t => Assert.True(t.GetComponent<Door>().mPartner != null));
+        Assert.Empty(generator.doorQueue);
         Assert.Empty(GameObject.FindGameObjectsWithTag("Dud"));
         foreach (Room room in rooms.Where(r => r.mType <= Room.RoomType.REGULAR))
         {
