@@ -49,20 +49,7 @@ public class CooldownManager : MonoBehaviour
             // until the cooldown finishes.
             if (abilitiesOnCooldown[i].duration <= 0)
             {
-                if (abilitiesOnCooldown[i].mType == Ability.AbilityType.DASH)
-                {
-                    abilitiesOnCooldown[i].playerRef.GetComponent<Player>().EndDashAbility();
-                }
-
-                else if(abilitiesOnCooldown[i].mType == Ability.AbilityType.SPECTRAL)
-                {
-                    abilitiesOnCooldown[i].playerRef.GetComponent<Player>().EndSpectral();
-                }
-                else if(abilitiesOnCooldown[i].mType == Ability.AbilityType.ZENITH)
-                {
-                    abilitiesOnCooldown[i].playerRef.GetComponent<Player>().EndZenith();
-                }
-                
+                End(abilitiesOnCooldown[i]);
             }
 
             if (abilitiesOnCooldown[i].currentCooldown <= 0)
@@ -90,13 +77,36 @@ public class CooldownManager : MonoBehaviour
         }
     }
 
+    private void End(Ability ability)
+    {
+        if (ability.mType == Ability.AbilityType.DASH)
+        {
+            ability.playerRef.GetComponent<Player>().EndDashAbility();
+        }
+
+        else if(ability.mType == Ability.AbilityType.SPECTRAL)
+        {
+            ability.playerRef.GetComponent<Player>().EndSpectral();
+        }
+        else if(ability.mType == Ability.AbilityType.ZENITH)
+        {
+            ability.playerRef.GetComponent<Player>().EndZenith();
+        }
+    }
+
     /// <summary>
-    /// Fills every icon but leaves currentCooldown untouched, so IsReady can still return false.
+    /// Ends every ability still running through its own End call, then makes each one ready with
+    /// a full icon.
     /// </summary>
     public void Reset()
     {
         foreach(Ability item in abilitiesOnCooldown)
         {
+            if (item.duration > 0 && item.playerRef != null)
+            {
+                End(item);
+            }
+            item.currentCooldown = 0;
             item.abilityIcon.fillAmount = 1.0f;
         }
 

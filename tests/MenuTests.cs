@@ -144,7 +144,10 @@ public class MenuTests
     [Fact]
     public void NextLoopOffersThreeEvolutionsAndReturnsToADeeperLevel()
     {
-        Player player = Play.StartRun();
+        Player player = Play.StartRun(3);
+        Play.Press("SpectralZenith");
+        Play.Wait(0.02f);
+        Assert.Equal(15f, Play.Stat(player, Actor.StatType.DAMAGE));
         GameObject left = Play.Find("Left Gate");
         Play.Press("NextLoop");
         Play.Wait(0.5f);
@@ -168,6 +171,12 @@ public class MenuTests
         Assert.True(LevelGenerator.Instance.CanBeRerolled());
         Assert.Contains(LevelGenerator.Instance.mRoomList, r => r != null && r.GetComponent<Room>().mType == Room.RoomType.BOSS);
         Assert.True(player.mLifeDrainActive);
+        Assert.DoesNotContain(player.effect_data, e => e.effect_name == "Rage");
+        Assert.Equal(10f, Play.Stat(player, Actor.StatType.DAMAGE));
+        Play.Press("SpectralZenith");
+        Play.Wait(0.02f);
+        Assert.Equal(2, Engine.log.Count(l => l == "Spectral Zenith Activated!"));
+        Assert.Equal(15f, Play.Stat(player, Actor.StatType.DAMAGE));
         Assert.Equal(1, Engine.error_count);
     }
 

@@ -67,7 +67,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void CooldownManagerRepeatsEndCallsUntilTheCooldownEndsAndResetFillsIcons()
+    public void CooldownManagerRepeatsEndCallsUntilTheCooldownEndsAndResetEndsRunningAbilities()
     {
         Player p = Play.StartRun(2);
         Play.Press("Dash");
@@ -83,12 +83,12 @@ public class RuleTests
         Ability zenith = Play.Get<Ability>(p, "zenith_ability_clone");
         Play.Press("SpectralZenith");
         Play.Wait(1f);
-        float left = zenith.currentCooldown;
+        Assert.True(Play.Get<bool>(p, "invulnerable"));
         CooldownManager.Instance.Reset();
         Play.Wait(0.5f);
         Assert.Equal(1f, zenith.abilityIcon.fillAmount);
-        Assert.Equal(left, zenith.currentCooldown);
-        Assert.False(zenith.IsReady());
+        Assert.True(zenith.IsReady());
+        Assert.False(Play.Get<bool>(p, "invulnerable"));
         Play.NoErrors();
     }
 
