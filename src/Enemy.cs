@@ -198,12 +198,13 @@ public class Enemy : Actor
         // Player attack detection
         if (other.tag == "PlayerAttack")
         {
-            // The damage source is the Actor under the attack collider's root object.
-            ApplyDamage(other.transform.root.GetComponentInChildren<Actor>().GetDamage(),
+            // The damage is that of the Actor of what hit (the AOE's own, else the player's for
+            // its attack hitbox); the on-hit effects come from the Actor under the root object.
+            ApplyDamage(other.GetComponentInParent<Actor>().GetDamage(),
                 other.transform.root.GetComponentInChildren<Actor>().on_hit);
 
             ApplyKnockback(other.transform.root.gameObject.GetComponent<Actor>().GetKBPower(),
-                          other.transform.root.gameObject.GetComponent<Actor>().GetRigidBodyPosition().normalized);
+                          other.transform.root.gameObject.GetComponent<Actor>().GetRigidBodyPosition());
         }
     }
 

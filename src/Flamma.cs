@@ -71,13 +71,12 @@ public class Flamma : Player
     {
         // Matches the effect by effect_name, as the other handlers do; the applied effect is a
         // clone named "Bash(Clone)", so its name would never match.
-        if (other.tag == "Enemy" && effect_data.Find(x => x.effect_name == "Bash") != null)
+        if (other.tag == "Enemy" && other.GetComponent<Enemy>() != null && effect_data.Find(x => x.effect_name == "Bash") != null)
         {
             other.GetComponent<Enemy>().ApplyDamage(spectral_ability.mDamage, null);
-            // The knockback direction is the player's world position normalized, not the vector
-            // from player to enemy.
+            // The enemy is pushed away from the player's position.
             other.gameObject.GetComponent<Enemy>().ApplyKnockback(mStats[StatType.KNOCKBACK_POWER],
-                transform.position.normalized);
+                transform.position);
             // Increment Resource
             mStats[StatType.RESOURCE] += 1;
         }
@@ -89,11 +88,11 @@ public class Flamma : Player
     protected override void OnCollisionEnter2D(Collision2D other)
     {
         var effect = effect_data.Find(x => x.effect_name == "Bash");
-        if (other.gameObject.tag == "Enemy"&& effect != null)
+        if (other.gameObject.tag == "Enemy" && other.gameObject.GetComponent<Enemy>() != null && effect != null)
         {
             other.gameObject.GetComponent<Enemy>().ApplyDamage(spectral_ability.mDamage, null);
             other.gameObject.GetComponent<Enemy>().ApplyKnockback(mStats[StatType.KNOCKBACK_POWER],
-                transform.position.normalized);
+                transform.position);
             // Increment Resource
             mStats[StatType.RESOURCE] += 1;
         }

@@ -65,9 +65,10 @@ public class PlayerTests
     public void HeldAttackSwingsTheHitboxAndHitsEnemiesWithDamageKnockbackAndFlash()
     {
         Player p = Play.StartRun(GALVARINO);
-        Slime slime = StillSlime(1.2f, 0);
+        p.transform.position = new Vector3(10, 0, 0);
+        Slime slime = StillSlime(8.8f, 0);
         Play.Wait(0.02f);
-        Play.Press("Attack", 1, 0);
+        Play.Press("Attack", -1, 0);
         Dictionary<GameObject, float> swings = new Dictionary<GameObject, float>();
         float life = Play.Stat(slime, Actor.StatType.LIFEFORCE);
         for (int i = 0; i < 100; i++)
@@ -82,11 +83,13 @@ public class PlayerTests
                 life = Play.Stat(slime, Actor.StatType.LIFEFORCE);
                 Assert.Equal(100f - 10f, life);
                 Assert.Equal("CROWD_CONTROLLED", Play.Get<object>(slime, "mState").ToString());
+                Assert.True(Play.Get<Vector2>(slime, "mCCVector").x < 0);
                 Assert.Equal(Color.red, slime.transform.Find("GFX").GetComponent<SpriteRenderer>().color);
                 Assert.True(p.hasHitThisAttack);
             }
         }
         Assert.Equal(90f, life);
+        Assert.True(slime.transform.position.x < 8.8f);
         float[] times = swings.Values.OrderBy(t => t).ToArray();
         Assert.True(times.Length >= 3);
         Assert.Equal(0.4f + 0.1f, times[2] - times[1], 1);
@@ -129,10 +132,12 @@ public class PlayerTests
         Play.Press("Dash");
         Assert.Equal(7f, melankomas.transform.position.y, 1);
         Play.Release("Movement");
+        Slime slime = StillSlime(1.5f, 7);
         Play.Press("SpectralAbility");
         GameObject aoe = melankomas.transform.Find("AOE").gameObject;
         Assert.True(aoe.activeSelf);
-        Assert.Equal(15f, aoe.GetComponent<Actor>().GetDamage());
+        Play.Wait(0.02f);
+        Assert.Equal(100f - 1.5f * 10f, Play.Stat(slime, Actor.StatType.LIFEFORCE));
         Play.Wait(2.1f);
         Assert.False(aoe.activeSelf);
 
@@ -208,22 +213,28 @@ public class PlayerTests
     {
         Player flamma = Play.StartRun(FLAMMA);
         flamma.mLifeDrainActive = false;
+        flamma.transform.position = new Vector3(10, 0, 0);
         float life = Play.Stat(flamma, Actor.StatType.LIFEFORCE);
-        Slime slime = StillSlime(0, 0);
+        Slime slime = StillSlime(10, 0);
         Play.Wait(0.1f);
         Assert.Equal(life - 5f, Play.Stat(flamma, Actor.StatType.LIFEFORCE));
 
-        slime.transform.position = new Vector3(4, 0, 0);
+        slime.transform.position = new Vector3(14, 0, 0);
         Play.Wait(0.5f);
         Play.Press("SpectralAbility");
         Play.Wait(0.02f);
         float before = Play.Stat(slime, Actor.StatType.LIFEFORCE);
-        slime.transform.position = new Vector3(0, 0, 0);
+        slime.transform.position = new Vector3(9.5f, 0, 0);
         Play.Wait(0.02f);
         Assert.Equal(before - 15f - 10f, Play.Stat(slime, Actor.StatType.LIFEFORCE));
         Assert.Equal(1f, Play.Stat(flamma, Actor.StatType.RESOURCE));
         Assert.Equal("CROWD_CONTROLLED", Play.Get<object>(slime, "mState").ToString());
+        Assert.True(Play.Get<Vector2>(slime, "mCCVector").x < 0);
         Assert.Equal(life - 5f, Play.Stat(flamma, Actor.StatType.LIFEFORCE));
+
+        GameObject bolt = Play.Get<GameObject>(((GameObject)Resources.Load(Enemy("Ghost"))).GetComponent<Ghost>(), "GhostProjectile");
+        Object.Instantiate(bolt, flamma.transform.position, Quaternion.identity);
+        Play.Wait(0.04f);
         Play.NoErrors();
     }
 
