@@ -6,14 +6,19 @@ public class ButtonSounds : MonoBehaviour
     public AudioSource sounds;
     public AudioClip hover;
     public AudioClip click;
+    private float start_pitch;
+
+    private void Awake()
+    {
+        start_pitch = sounds.pitch;
+    }
 
     public void HoverSound()
     {
         float rand = UnityEngine.Random.Range(-0.15f, 0.15f);
         sounds.clip = hover;
-        // Random offsets add up, so pitch drifts with each hover instead of staying near its
-        // starting value.
-        sounds.pitch += rand;
+        // The random offset is taken around the starting pitch, so pitch stays near it.
+        sounds.pitch = start_pitch + rand;
         sounds.Play();
     }
     public void ClickSound()
@@ -34,7 +39,7 @@ public class ButtonSounds : MonoBehaviour
         {
             float rand = UnityEngine.Random.Range(-0.15f, 0.15f);
             sounds.clip = click;
-            sounds.pitch += rand;
+            sounds.pitch = start_pitch + rand;
             sounds.Play();
         }
     }

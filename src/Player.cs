@@ -355,34 +355,34 @@ public class Player : Actor
         {
             mExp[Element.FIRE] -= mExpNeeded[Element.FIRE];
             mLevels[Element.FIRE]++;
-            // The bar is filled using the old threshold because LevelUp has not yet recalculated
-            // mExpNeeded. The fraction can therefore be off until the next pickup refreshes it.
-            HUDHandler.Instance.mFirePB.fillAmount = mExp[Element.FIRE] / mExpNeeded[Element.FIRE];
             LevelUp(Element.FIRE);
+            // The bar is filled after LevelUp has recalculated mExpNeeded, so it shows the new
+            // threshold.
+            HUDHandler.Instance.mFirePB.fillAmount = mExp[Element.FIRE] / mExpNeeded[Element.FIRE];
         }
 
         if (mExp[Element.WATER] >= mExpNeeded[Element.WATER])
         {
             mExp[Element.WATER] -= mExpNeeded[Element.WATER];
             mLevels[Element.WATER]++;
-            HUDHandler.Instance.mWaterPB.fillAmount = mExp[Element.WATER] / mExpNeeded[Element.WATER];
             LevelUp(Element.WATER);
+            HUDHandler.Instance.mWaterPB.fillAmount = mExp[Element.WATER] / mExpNeeded[Element.WATER];
         }
 
         if (mExp[Element.AIR] >= mExpNeeded[Element.AIR])
         {
             mExp[Element.AIR] -= mExpNeeded[Element.AIR];
             mLevels[Element.AIR]++;
-            HUDHandler.Instance.mAirPB.fillAmount = mExp[Element.AIR] / mExpNeeded[Element.AIR];
             LevelUp(Element.AIR);
+            HUDHandler.Instance.mAirPB.fillAmount = mExp[Element.AIR] / mExpNeeded[Element.AIR];
         }
 
         if (mExp[Element.EARTH] >= mExpNeeded[Element.EARTH])
         {
             mExp[Element.EARTH] -= mExpNeeded[Element.EARTH];
             mLevels[Element.EARTH]++;
-            HUDHandler.Instance.mEarthPB.fillAmount = mExp[Element.EARTH] / mExpNeeded[Element.EARTH];
             LevelUp(Element.EARTH);
+            HUDHandler.Instance.mEarthPB.fillAmount = mExp[Element.EARTH] / mExpNeeded[Element.EARTH];
         }
     }
 
@@ -794,9 +794,9 @@ public class Player : Actor
                 {
                     case Element.DEFAULT:
                         // A DEFAULT orb is given a random element and the loop runs again to award
-                        // exp for it. Range(1, 4) with ints excludes 4, so only the enum values 1
-                        // to 3 can be picked.
-                        other.gameObject.GetComponent<SoulOrb>().SetElement((Element)Enum.ToObject(typeof(Element), UnityEngine.Random.Range(1, 4)));
+                        // exp for it. Range(1, 5) with ints excludes 5, so the enum values 1 to 4
+                        // can be picked.
+                        other.gameObject.GetComponent<SoulOrb>().SetElement((Element)Enum.ToObject(typeof(Element), UnityEngine.Random.Range(1, 5)));
                         is_found = true;
                         break;
                     case Element.AIR:

@@ -39,9 +39,8 @@ public class Slime : Enemy
     {
         if(Random.Range(0.0f, 1.0f) > 0.5)
         {
-            // The integer Random.Range(-1, 1) returns only -1 or 0, so the slime never moves east
-            // or north, and a 0 leaves it idle.
-            mMovement.x = Random.Range(-1, 1);
+            // The integer Random.Range(-1, 2) returns -1, 0 or 1, and a 0 leaves it idle.
+            mMovement.x = Random.Range(-1, 2);
             mMovement.y = 0.0f;
             anim.SetFloat("WestEast", mMovement.x);
             anim.SetFloat("NorthSouth", mMovement.y);
@@ -49,7 +48,7 @@ public class Slime : Enemy
         else
         {
             mMovement.x = 0.0f;
-            mMovement.y = Random.Range(-1, 1);
+            mMovement.y = Random.Range(-1, 2);
             anim.SetFloat("WestEast", mMovement.x);
             anim.SetFloat("NorthSouth", mMovement.y);
 

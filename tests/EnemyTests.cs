@@ -37,9 +37,11 @@ public class EnemyTests
     [Fact]
     public void EachEnemyBehavesAndItsProjectilesHurtThePlayer()
     {
-        Slime slime = Near<Slime>("Slime", 5);
+        // Far from any trigger, so each change of direction is a roll of its own.
+        Slime slime = Near<Slime>("Slime", 500);
         Player p = Player.instance;
-        Assert.True(Within(5, () => slime.transform.position.x < 5 || slime.transform.position.y < 0));
+        bool east = false, north = false;
+        Assert.True(Within(40, () => (east |= Play.Get<Vector2>(slime, "mMovement").x > 0) & (north |= Play.Get<Vector2>(slime, "mMovement").y > 0)));
         float life = Life(p);
         slime.transform.position = p.transform.position;
         Play.Wait(0.04f);

@@ -195,7 +195,13 @@ public class MenuTests
         AudioManager.instance.Play("Nothing");
         Assert.Contains("[warning] Sound: Nothing not found.", Engine.log);
 
-        Program.Click("Main Menu", "HoverSound");
+        AudioSource buttons = Play.Find("Main Menu").GetComponent<AudioSource>();
+        float start = buttons.pitch;
+        for (int i = 0; i < 20; i++)
+        {
+            Program.Click("Main Menu", "HoverSound");
+            Assert.InRange(buttons.pitch, start - 0.15f, start + 0.15f);
+        }
         Assert.Contains("[audio] play ButtonHover", Engine.log);
         Program.Click("Main Menu", "ClickSound");
         Assert.Contains("[audio] play ButtonPress", Engine.log);

@@ -276,6 +276,7 @@ public class PlayerTests
         Assert.Equal(new[] { "1", "1", "1" }, new[] { Level("AirLevel"), Level("EarthLevel"), Level("WaterLevel") });
         Assert.Equal(10f + 3 * (0.7f + 0.0175f), p.GetDamage(), 3);
         Assert.Equal((float)System.Math.Pow(2 / 0.2f, 1.05f), p.mExpNeeded[Actor.Element.FIRE], 3);
+        Assert.Equal(p.mExp[Actor.Element.FIRE] / p.mExpNeeded[Actor.Element.FIRE], elements.Find("FireProgress/Slider").GetComponent<Image>().fillAmount, 4);
         float life = Play.Stat(p, Actor.StatType.LIFEFORCE);
         Transform meter = HUDHandler.Instance.transform.Find("AbilityBar/LifeForceUI");
         Assert.Equal(((int)life).ToString(), meter.Find("LifeText").GetComponent<TextMeshProUGUI>().text);
@@ -283,6 +284,15 @@ public class PlayerTests
         p.mLifeDrainActive = true;
         Play.Wait(2f);
         Assert.Equal((life - 10f) / life, meter.Find("Slider").GetComponent<Image>().fillAmount, 1);
+
+        for (int i = 0; i < 12; i++)
+        {
+            SoulOrb any = Object.Instantiate((GameObject)Resources.Load("Prefabs/Soul Orb"), new Vector3(2, 0, 0), Quaternion.identity).GetComponent<SoulOrb>();
+            any.SetElement(Actor.Element.DEFAULT);
+            any.SetXP(0.01f);
+        }
+        Play.Wait(3f);
+        Assert.True(p.mExp[Actor.Element.WATER] > 0);
         Play.NoErrors();
     }
 
