@@ -261,13 +261,17 @@ public class PlayerTests
             p.mExp[e] = 0;
         }
         p.mExp[Actor.Element.FIRE] = 0;
-        for (int i = 0; i < 2; i++)
+        void Orbs(int count, Actor.Element element, float xp, float life_force)
         {
-            SoulOrb fire = Object.Instantiate((GameObject)Resources.Load("Prefabs/Soul Orb"), new Vector3(2, 0, 0), Quaternion.identity).GetComponent<SoulOrb>();
-            fire.SetElement(Actor.Element.FIRE);
-            fire.SetXP(5f);
-            fire.SetLifeForce(5f);
+            for (int i = 0; i < count; i++)
+            {
+                SoulOrb added = Object.Instantiate((GameObject)Resources.Load("Prefabs/Soul Orb"), new Vector3(2, 0, 0), Quaternion.identity).GetComponent<SoulOrb>();
+                added.SetElement(element);
+                added.SetXP(xp);
+                added.SetLifeForce(life_force);
+            }
         }
+        Orbs(2, Actor.Element.FIRE, 5f, 5f);
         Play.Wait(3f);
         Transform elements = HUDHandler.Instance.transform.Find("Elements");
         string Level(string name) => elements.Find(name).GetComponentInChildren<TextMeshProUGUI>().text;
@@ -285,12 +289,7 @@ public class PlayerTests
         Play.Wait(2f);
         Assert.Equal((life - 10f) / life, meter.Find("Slider").GetComponent<Image>().fillAmount, 1);
 
-        for (int i = 0; i < 12; i++)
-        {
-            SoulOrb any = Object.Instantiate((GameObject)Resources.Load("Prefabs/Soul Orb"), new Vector3(2, 0, 0), Quaternion.identity).GetComponent<SoulOrb>();
-            any.SetElement(Actor.Element.DEFAULT);
-            any.SetXP(0.01f);
-        }
+        Orbs(12, Actor.Element.DEFAULT, 0.01f, 0f);
         Play.Wait(3f);
         Assert.True(p.mExp[Actor.Element.WATER] > 0);
         Play.NoErrors();
