@@ -125,8 +125,9 @@ public class Actor : MonoBehaviour, IEffectable
 
 
     /// <summary>
-    /// Adds the stored values back; for MUL effects they hold the lost difference, e.g. 10
-    /// multiplied by 0.5 stores 5 and restores 10.
+    /// Takes back the values FLAT and OVER_TIME effects added; for MUL effects the stored values
+    /// hold the lost difference and are added back, e.g. 10 multiplied by 0.5 stores 5 and
+    /// restores 10.
     /// </summary>
     protected virtual IEnumerator RevertEffects(StatusEffect e)
     {
@@ -136,7 +137,8 @@ public class Actor : MonoBehaviour, IEffectable
             // Only stats this actor has are changed; other keys in the update are skipped.
             if (mStats.ContainsKey(item.Key))
             {
-                mStats[item.Key] += item.Value;
+                bool added = e.mType == StatusEffect.EffectType.FLAT || e.mType == StatusEffect.EffectType.OVER_TIME;
+                mStats[item.Key] += added ? -item.Value : item.Value;
             }
         }
 
@@ -145,12 +147,13 @@ public class Actor : MonoBehaviour, IEffectable
 
     public IEnumerator RemoveEffect(StatusEffect effect)
     {
-        // All effects sharing the name are gathered now, so every stack goes when one expires.
-        List<StatusEffect> temp_list = effect_data.FindAll(x => x.effect_name == effect.effect_name);
-
         // Waits for end of frame so removal does not happen while HandleEffects is looping over
         // effect_data.
         yield return new WaitForEndOfFrame();
+
+        // All effects sharing the name are gathered after the wait, so every stack goes when one
+        // expires, and a stack another removal has already taken is not reverted again.
+        List<StatusEffect> temp_list = effect_data.FindAll(x => x.effect_name == effect.effect_name);
         
 
         Transform temp = null;

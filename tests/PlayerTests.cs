@@ -310,23 +310,26 @@ public class PlayerTests
             return e;
         }
         Timed("Tough", 1f);
+        Timed("Tough", 1f);
         Timed("Haste", 1f);
         Timed("Bash", 1f);
         StatusEffect burn = Timed("Burn", 1.2f);
         burn.isOnHit = false;
         Play.Wait(0.1f);
-        Assert.Equal(10f, Play.Stat(p, Actor.StatType.KNOCKBACK_RESISTANCE));
+        Assert.Equal(20f, Play.Stat(p, Actor.StatType.KNOCKBACK_RESISTANCE));
         Assert.Equal(330f, Play.Stat(p, Actor.StatType.SPEED), 2);
         Assert.Equal(life, Play.Stat(p, Actor.StatType.LIFEFORCE), 2);
-        Assert.Equal(4, HUDHandler.Instance.transform.Find("AbilityBar/StatusEffects").childCount);
+        Assert.Equal(5, HUDHandler.Instance.transform.Find("AbilityBar/StatusEffects").childCount);
         Play.Wait(0.5f);
-        Assert.Equal(10f, Play.Stat(p, Actor.StatType.KNOCKBACK_RESISTANCE));
+        Assert.Equal(20f, Play.Stat(p, Actor.StatType.KNOCKBACK_RESISTANCE));
         Assert.Equal(life - 0.1f, Play.Stat(p, Actor.StatType.LIFEFORCE), 2);
         Play.Wait(0.5f);
         Assert.Equal(300f, Play.Stat(p, Actor.StatType.SPEED), 2);
+        Assert.Equal(0f, Play.Stat(p, Actor.StatType.KNOCKBACK_RESISTANCE));
         Assert.Single(p.effect_data);
         Play.Wait(0.3f);
         Assert.Empty(p.effect_data);
+        Assert.Equal(life - 0.1f, Play.Stat(p, Actor.StatType.LIFEFORCE), 2);
         Assert.Equal(0, HUDHandler.Instance.transform.Find("AbilityBar/StatusEffects").childCount);
 
         ((Evolution)Resources.Load("Prefabs/Players/Evolutions/Ember Blade")).ApplyEvolution(p);
