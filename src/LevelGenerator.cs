@@ -228,8 +228,17 @@ public class LevelGenerator : MonoBehaviour
                     {
                         room_spawned = true;
                         // A failed fit puts the door back at the end of the queue, so it is
-                        // retried later, possibly once per non-fitting partner door.
-                        doorQueue.Enqueue(d); 
+                        // retried later, possibly once per non-fitting partner door. A door whose
+                        // target cell is taken can never fit, so it leaves the queue, tagged Dud
+                        // unless it has a partner; else the loop would never end.
+                        if (!mRoomDictionary.ContainsKey(t_pos))
+                        {
+                            doorQueue.Enqueue(d);
+                        }
+                        else if (d.GetComponent<Door>().mPartner == null)
+                        {
+                            d.tag = "Dud";
+                        }
                     }
                 }
             }
@@ -282,12 +291,13 @@ public class LevelGenerator : MonoBehaviour
             }
         }
 
-        // The queue ran out before the budget, so the whole level is rebuilt; destroy_astar is
-        // cleared so this retry keeps the current grid and camera.
+        // The queue ran out before the budget, so the whole level is rebuilt; destroy_astar and
+        // player_reset are cleared so this retry keeps the current player, grid and camera.
         if(roomsLeft > 0)
         {
             Debug.Log("Failed to Generate Requested Number of Rooms.");
             destroy_astar = false;
+            player_reset = false;
             Reroll();
         }
     
@@ -506,6 +516,9 @@ public class LevelGenerator : MonoBehaviour
             // position without a parent.
             GameObject placed = Instantiate(room,parent);
             placed.transform.parent = null;
+            // The boss room takes the old room's cells, so neighbours are wired from its own.
+            placed.GetComponent<Room>().mUpperLeftCoord = room_to_replace_c.mUpperLeftCoord;
+            UpdateRoomCoords(placed, room_to_replace_c.mUpperLeftCoord, new Vector2(0, 0));
             placed.GetComponent<Room>().mType = Room.RoomType.BOSS;
             placed.GetComponent<Room>().ConnectNeighbors();
             foreach(Transform enemy in placed.transform)

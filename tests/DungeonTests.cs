@@ -35,10 +35,12 @@ public class DungeonTests
         Assert.Equal(starter.transform.position, Player.instance.transform.position);
         Assert.Equal(Play.Get<int>(generator, "roomsToBe") + 1, rooms.Length);
         Assert.All(generator.mRoomList, r => Assert.True(r != null));
-        Assert.Single(rooms, r => r.mType == Room.RoomType.BOSS);
-        Room sacrifice = Assert.Single(rooms, r => r.mType == Room.RoomType.SACRIFICE);
-        Assert.Same(sacrifice.gameObject, generator.mRoomDictionary[sacrifice.mUpperLeftCoord]);
-        Assert.All(Tree(sacrifice.transform).Where(t => t.name == "Door(Clone)"), t => Assert.True(t.GetComponent<Door>().mPartner != null));
+        foreach (Room.RoomType type in new[] { Room.RoomType.BOSS, Room.RoomType.SACRIFICE })
+        {
+            Room placed = Assert.Single(rooms, r => r.mType == type);
+            Assert.Same(placed.gameObject, generator.mRoomDictionary[placed.mUpperLeftCoord]);
+            Assert.All(Tree(placed.transform).Where(t => t.name == "Door(Clone)"), t => Assert.True(t.GetComponent<Door>().mPartner != null));
+        }
         Assert.Empty(generator.doorQueue);
         Assert.Empty(GameObject.FindGameObjectsWithTag("Dud"));
         foreach (Room room in rooms.Where(r => r.mType <= Room.RoomType.REGULAR))

@@ -146,11 +146,22 @@ public class RuleTests
         Play.Wait(2f);
         LevelGenerator generator = LevelGenerator.Instance;
         Assert.True(generator.CanBeRerolled());
+        Assert.Equal(1, Count("A_(Clone)"));
+        Assert.Equal(1, Count("CM vcam1(Clone)"));
         Room[] rooms = generator.mRoomList.Where(r => r != null).Distinct().Select(r => r.GetComponent<Room>()).ToArray();
         Assert.Equal(Play.Get<int>(generator, "roomsToBe") + 1, rooms.Length);
         Vector2[] cells = rooms.Where(r => r.mType != Room.RoomType.BOSS).SelectMany(r => r.mCoords).ToArray();
         Assert.Equal(cells.Length, cells.Distinct().Count());
         Assert.All(cells, c => Assert.Contains(c, generator.mRoomDictionary[c].GetComponent<Room>().mCoords));
+
+        // The starter room's only door faces a taken cell: the level fails instead of hanging.
+        generator.Reroll();
+        Room blocked = generator.mRoomList[0].GetComponent<Room>();
+        blocked.mDoorSpawns = blocked.mDoorSpawns.Where(s => s.GetComponent<Door>().dir == Door.door_dir.NORTH).ToArray();
+        generator.mRoomDictionary[new Vector2(0, 1)] = new GameObject("Taken");
+        Engine.log.Clear();
+        Assert.True(System.Threading.Tasks.Task.Run(() => Play.Wait(0.1f)).Wait(10000));
+        Assert.Contains("Failed to Generate Requested Number of Rooms.", Engine.log);
         Play.NoErrors();
     }
 
