@@ -95,7 +95,9 @@ public class PauseMenu : MonoBehaviour
     }
 
     public void QuitGame() {
-        StartCoroutine(exit());
+        // Runs on the CooldownManager: Resume hides the pause screen, which may hold this menu
+        // and would stop the coroutine with it.
+        CooldownManager.Instance.StartCoroutine(exit());
 
     }
 

@@ -136,6 +136,7 @@ public class MenuTests
         Assert.False(pause.activeSelf);
 
         Play.Press("Pause");
+        PauseMenu.pauseHUD = PauseMenu.Instance.transform.root.gameObject;
         Program.Click("Menus", "PauseMenu.QuitGame");
         Play.Wait(1.1f);
         NewRunFromTheMenu();
