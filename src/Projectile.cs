@@ -90,8 +90,8 @@ public class Projectile : Actor
             }
 
             // Lerp between unit vectors turns the heading gradually; a higher angularVelocity
-            // gives tighter turns.
-            mHeading = Vector2.Lerp(mHeading, mTargetHeading, Time.deltaTime * angularVelocity);
+            // gives tighter turns. The result is normalized, so turning keeps the speed.
+            mHeading = Vector2.Lerp(mHeading, mTargetHeading, Time.deltaTime * angularVelocity).normalized;
         }
     }
 

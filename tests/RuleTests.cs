@@ -186,10 +186,13 @@ public class RuleTests
         Projectile straight = Shot("Beaver", new Vector3(60, 40, 0));
         Transform target = new GameObject("Target").transform;
         target.position = new Vector3(-60, 30, 0);
+        seeker.SetHeading(new Vector2(1, 0));
         seeker.SetTarget(target);
         seeker.SetAngularVelocity(5f);
         straight.SetHeading(new Vector2(1, 0));
-        Play.Wait(1.5f);
+        Play.Wait(0.1f);
+        Assert.Equal(Play.Stat(seeker, Actor.StatType.SPEED) * Time.deltaTime, seeker.GetComponent<Rigidbody2D>().velocity.magnitude, 3);
+        Play.Wait(1.4f);
         Assert.True(Vector2.Distance(seeker.transform.position, target.position) < 10f - 2f);
         Assert.Equal(40f, straight.transform.position.y, 3);
 
