@@ -199,9 +199,9 @@ public class Beaver : Enemy
     void chase_target()
     {
         anim.SetBool("IsMoving", true);
-        // Speed is multiplied by the frame time at the moment of the call, so the chase pace
-        // depends on framerate.
-        GetComponent<AIPath>().maxSpeed = mStats[StatType.SPEED] * Time.deltaTime;
+        // Speed is multiplied by the fixed step, as Movement's velocity is, so the chase keeps
+        // the walking pace whatever the framerate.
+        GetComponent<AIPath>().maxSpeed = mStats[StatType.SPEED] * Time.fixedDeltaTime;
         GetComponent<AIDestinationSetter>().target = target;
 
     }

@@ -106,8 +106,9 @@ public class Salamander : Enemy
         {
             localState = SalamanderState.DASHING;
         }
-        // Speed is scaled by deltaTime here, so the chase speed depends on frame time.
-        GetComponent<Pathfinding.AIPath>().maxSpeed = mStats[StatType.SPEED] * Time.deltaTime;
+        // Speed is scaled by the fixed step, as Movement's velocity is, so the chase speed does
+        // not depend on frame time.
+        GetComponent<Pathfinding.AIPath>().maxSpeed = mStats[StatType.SPEED] * Time.fixedDeltaTime;
         GetComponent<Pathfinding.AIDestinationSetter>().target = target;
     }
 

@@ -881,6 +881,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => Engine.FIXED_STEP * Engine.time_scale;
+        public static float fixedDeltaTime => Engine.FIXED_STEP;
         public static float time => (float)Engine.time;
 
         public static float timeScale
