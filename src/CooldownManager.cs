@@ -56,9 +56,10 @@ public class CooldownManager : MonoBehaviour
             {
                 abilitiesOnCooldown[i].currentCooldown = 0;
                 abilitiesOnCooldown[i].abilityIcon.fillAmount = 1.0f;
-                // Removing at index i shifts the next ability into slot i, and it waits until next
-                // frame for its update.
+                // Removing at index i shifts the next ability into slot i, so i steps back and
+                // that ability is still updated this frame.
                 abilitiesOnCooldown.Remove(abilitiesOnCooldown[i]);
+                i--;
             }
            
         }

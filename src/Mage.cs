@@ -101,10 +101,12 @@ public class Mage : Enemy
                 if (dir.magnitude <= radius)
                 {
                     mMovement = new Vector2(0f, 0f);
+                    movement_timeout = 5f;
                     localState = MageState.ATTACKING;
                 }
 
-                // A walk lasting over 5 s turns into a warp, and the timeout resets.
+                // A walk lasting over 5 s turns into a warp, and the timeout resets, as it does
+                // when a walk reaches attack range.
                 movement_timeout -= Time.deltaTime;
 
                 if (movement_timeout <= 0f)

@@ -265,7 +265,7 @@ public class Necromancer : Boss
 
             GameObject proj = Instantiate(necro_spawn_projectile, transform);
             proj.transform.parent = null;
-            proj.transform.localScale = necro_projectile_one.transform.localScale;
+            proj.transform.localScale = necro_spawn_projectile.transform.localScale;
             Vector2 proj_dir = new Vector2();
             proj_dir.x = Random.Range(-1.0f, 1.0f);
             proj_dir.y = Random.Range(-1.0f, 1.0f);

@@ -860,8 +860,9 @@ public class Player : Actor
         }
 
         // Contact damage is applied every physics step while touching, but setting HIT starts the
-        // invincibility window. That limits damage to about one hit per 0.5 seconds.
-        if(other.gameObject.tag == "Enemy" && mState != PlayerState.INVINCIBLE && !invulnerable) 
+        // invincibility window, and no contact hurts again while HIT. That limits damage to about
+        // one hit per 0.5 seconds.
+        if(other.gameObject.tag == "Enemy" && mState != PlayerState.INVINCIBLE && mState != PlayerState.HIT && !invulnerable) 
         {
             // The enemy collider may sit on a child object, so the Actor is looked up on the
             // parent when the collider itself has none.
@@ -885,7 +886,7 @@ public class Player : Actor
             return;
         }
 
-        if (other.gameObject.tag == "Enemy" && mState != PlayerState.INVINCIBLE && !invulnerable)
+        if (other.gameObject.tag == "Enemy" && mState != PlayerState.INVINCIBLE && mState != PlayerState.HIT && !invulnerable)
         {
             ApplyDamage(other.transform.GetComponent<Actor>().GetDamage(), other.transform.GetComponent<Actor>().on_hit);
             mState = PlayerState.HIT;

@@ -24,8 +24,9 @@ public class SoulOrb : Actor
         {
             transform.position = Vector2.Lerp(transform.position, target.position, mStats[StatType.SPEED] * Time.deltaTime);
         }
-        // Looked up again every step; this throws if no object tagged Player exists.
-        target = GameObject.FindGameObjectWithTag("Player").transform;
+        // Looked up again every step; with no object tagged Player the orb waits in place.
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        target = player ? player.transform : null;
     }
 
     public void SetElement(Element e)
