@@ -121,7 +121,7 @@ public class Necromancer : Boss
     private void chase_target()
     {
         anim.SetBool("IsMoving", true);
-        // Unlike the Salamander, speed here is not scaled by deltaTime.
+        // Unlike the Salamander, speed here is not scaled by the fixed step.
         GetComponent<Pathfinding.AIPath>().maxSpeed = mStats[StatType.SPEED];
         GetComponent<Pathfinding.AIDestinationSetter>().target = target;
     }
