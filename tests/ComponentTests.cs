@@ -8,7 +8,7 @@ using Xunit;
 using static PlayExtensions;
 
 /// <summary>
-/// Job 20: the small components, in the scenes that carry them.
+/// The small components, in the scenes that carry them.
 /// </summary>
 public class ComponentTests
 {
@@ -42,13 +42,13 @@ public class ComponentTests
         GameObject orb = Object.Instantiate(orb_prefab, new Vector3(-5, -5, 0), Quaternion.identity);
         orb.GetComponent<SpawnOnDeath>().SetSpawnObject((GameObject)Resources.Load(Enemy("Ghost")));
         Object.Destroy(orb);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.Equal(new Vector3(-5, -5, 0), Engine.Roots.Single(g => g.name == "Ghost(Clone)").transform.position);
 
         PlayerSave save = PlayerSave.Instance;
         GameObject second = new GameObject("Second Save");
         second.AddComponent<PlayerSave>();
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.Same(save, PlayerSave.Instance);
         Assert.True(second != null && second.GetComponent<PlayerSave>() == null);
 
@@ -74,7 +74,7 @@ public class ComponentTests
     {
         for (int i = 0; i < 100 && !condition(); i++)
         {
-            Play.Wait(0.02f);
+            Play.Wait(Engine.FIXED_STEP);
         }
         return condition();
     }

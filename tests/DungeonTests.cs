@@ -1,5 +1,6 @@
 using System.Linq;
 using Cinemachine;
+using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -7,7 +8,7 @@ using Xunit;
 using static PlayExtensions;
 
 /// <summary>
-/// Jobs 3, 4, 5 and 16: the generated level, rerolling it, walking through it and its bosses.
+/// The generated level, rerolling it, walking through it and its bosses.
 /// </summary>
 public class DungeonTests
 {
@@ -24,7 +25,7 @@ public class DungeonTests
     public void LevelGrowsFromTheStarterRoomWithOneSacrificeAndOneBossRoom(int seed)
     {
         Play.Boot(seed);
-        SceneManager.LoadScene(2);
+        SceneManager.LoadScene(Scenes.DUNGEON);
         Play.Wait(3f);
         Assert.IsType<Miyamoto>(Player.instance);
         LevelGenerator generator = LevelGenerator.Instance;
@@ -60,7 +61,7 @@ public class DungeonTests
         GameObject[] old_rooms = LevelGenerator.Instance.mRoomList.ToArray();
         Play.Press("Reroll");
         Assert.True(HUDHandler.Instance.notice.activeSelf);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Player second = Player.instance;
         Assert.True(first == null && second != null);
         Play.Press("Reroll");
@@ -131,7 +132,7 @@ public class DungeonTests
         Assert.True(Vector2.Distance(necro.transform.position, player.transform.position) < start);
 
         Play.SetStat(necro, Actor.StatType.LIFEFORCE, 0f);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.InRange(Count("Soul Orb(Clone)"), 2, 4);
         Transform looper = boss_room.transform.Find("Looper");
         Assert.True(looper.gameObject.activeSelf);

@@ -5,7 +5,7 @@ using Xunit;
 using static PlayExtensions;
 
 /// <summary>
-/// Job 15: each enemy's own behaviour, its projectiles hurting the player, and its death.
+/// Each enemy's own behaviour, its projectiles hurting the player, and its death.
 /// </summary>
 public class EnemyTests
 {
@@ -14,9 +14,9 @@ public class EnemyTests
     /// </summary>
     private static bool Within(float seconds, Func<bool> condition)
     {
-        for (float t = 0; t < seconds; t += 0.02f)
+        for (float t = 0; t < seconds; t += Engine.FIXED_STEP)
         {
-            Play.Wait(0.02f);
+            Play.Wait(Engine.FIXED_STEP);
             if (condition())
             {
                 return true;

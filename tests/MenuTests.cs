@@ -8,7 +8,7 @@ using Xunit;
 using static PlayExtensions;
 
 /// <summary>
-/// Jobs 1, 2, 10, 11, 12, 17, 18 and 19: the screens around a run, its audio and its gates.
+/// The screens around a run, its audio and its gates.
 /// </summary>
 public class MenuTests
 {
@@ -147,7 +147,7 @@ public class MenuTests
     {
         Player player = Play.StartRun(3);
         Play.Press("SpectralZenith");
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.Equal(15f, Play.Stat(player, Actor.StatType.DAMAGE));
         GameObject left = Play.Find("Left Gate");
         Play.Press("NextLoop");
@@ -175,7 +175,7 @@ public class MenuTests
         Assert.DoesNotContain(player.effect_data, e => e.effect_name == "Rage");
         Assert.Equal(10f, Play.Stat(player, Actor.StatType.DAMAGE));
         Play.Press("SpectralZenith");
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.Equal(2, Engine.log.Count(l => l == "Spectral Zenith Activated!"));
         Assert.Equal(15f, Play.Stat(player, Actor.StatType.DAMAGE));
         Assert.Equal(1, Engine.error_count);

@@ -7,7 +7,7 @@ using Xunit;
 using static PlayExtensions;
 
 /// <summary>
-/// Jobs 6 to 9, 13 and 14: the player's dash, attack, abilities, soul orbs and status effects.
+/// The player's dash, attack, abilities, soul orbs and status effects.
 /// </summary>
 public class PlayerTests
 {
@@ -67,13 +67,13 @@ public class PlayerTests
         Player p = Play.StartRun(GALVARINO);
         p.transform.position = new Vector3(10, 0, 0);
         Slime slime = StillSlime(8.8f, 0);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Play.Press("Attack", -1, 0);
         Dictionary<GameObject, float> swings = new Dictionary<GameObject, float>();
         float life = Play.Stat(slime, Actor.StatType.LIFEFORCE);
         for (int i = 0; i < 100; i++)
         {
-            Play.Wait(0.02f);
+            Play.Wait(Engine.FIXED_STEP);
             foreach (GameObject effect in Engine.Roots.Where(g => g.name == "Attack Effect(Clone)" && !swings.ContainsKey(g)))
             {
                 swings[effect] = Time.time;
@@ -114,7 +114,7 @@ public class PlayerTests
         Play.Press("Dash");
         Assert.Equal(1, Count("Slash(Clone)"));
         Play.Press("SpectralAbility");
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Projectile[] slashes = Engine.Roots.Where(g => g.name == "Homing Slash(Clone)").Select(g => g.GetComponent<Projectile>()).ToArray();
         Assert.Equal(4, slashes.Length);
         Assert.All(slashes, s => Assert.IsType<Slime>(Play.Get<Transform>(s, "mTarget").GetComponent<Enemy>()));
@@ -136,14 +136,14 @@ public class PlayerTests
         Play.Press("SpectralAbility");
         GameObject aoe = melankomas.transform.Find("AOE").gameObject;
         Assert.True(aoe.activeSelf);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.Equal(100f - 1.5f * 10f, Play.Stat(slime, Actor.StatType.LIFEFORCE));
         Play.Wait(2.1f);
         Assert.False(aoe.activeSelf);
 
         Player flamma = Play.StartRun(FLAMMA);
         Play.Press("SpectralAbility");
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.Contains(flamma.effect_data, e => e.name == "Bash(Clone)");
         Assert.True(flamma.transform.Find("AOE").gameObject.activeSelf);
         Play.Wait(2f);
@@ -195,7 +195,7 @@ public class PlayerTests
         Miyamoto miyamoto = (Miyamoto)Play.StartRun(MIYAMOTO);
         Slime[] slimes = { StillSlime(4, 0), StillSlime(-3, 3) };
         StillSlime(20, 0);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Play.Press("SpectralZenith");
         Play.Wait(0.1f);
         Assert.Equal(2, miyamoto.flowing_targets.Count);
@@ -222,10 +222,10 @@ public class PlayerTests
         slime.transform.position = new Vector3(14, 0, 0);
         Play.Wait(0.5f);
         Play.Press("SpectralAbility");
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         float before = Play.Stat(slime, Actor.StatType.LIFEFORCE);
         slime.transform.position = new Vector3(9.5f, 0, 0);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.Equal(before - 15f - 10f, Play.Stat(slime, Actor.StatType.LIFEFORCE));
         Assert.Equal(1f, Play.Stat(flamma, Actor.StatType.RESOURCE));
         Assert.Equal("CROWD_CONTROLLED", Play.Get<object>(slime, "mState").ToString());
@@ -245,7 +245,7 @@ public class PlayerTests
         p.mLifeDrainActive = false;
         float before = Play.Stat(p, Actor.StatType.LIFEFORCE);
         Slime slime = StillSlime(4, 0, 0f);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         SoulOrb orb = Engine.Roots.Single(g => g.name == "Soul Orb(Clone)").GetComponent<SoulOrb>();
         Assert.Equal(slime.transform.position, orb.transform.position);
         Play.Wait(0.5f);
@@ -333,7 +333,7 @@ public class PlayerTests
         Assert.Equal(0, HUDHandler.Instance.transform.Find("AbilityBar/StatusEffects").childCount);
 
         ((Evolution)Resources.Load("Prefabs/Players/Evolutions/Ember Blade")).ApplyEvolution(p);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         StatusEffect copy = Assert.Single(p.on_hit);
         Assert.Equal(-0.1f * 10f, copy.stat_updates[Actor.StatType.LIFEFORCE], 3);
         Slime slime = StillSlime(1.2f, 0);

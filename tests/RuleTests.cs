@@ -20,7 +20,7 @@ public class RuleTests
         StatusEffect haste = Effect("Haste");
         haste.stat_updates[Actor.StatType.DAMAGE] = 0f;
         p.ApplyEffect(haste);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.Equal(330f, Play.Stat(p, Actor.StatType.SPEED), 2);
         Assert.Equal(10f, Play.Stat(p, Actor.StatType.DAMAGE));
         Assert.Equal(300f - 330f, haste.stat_updates[Actor.StatType.SPEED], 2);
@@ -32,10 +32,10 @@ public class RuleTests
         StatusEffect burn = Effect("Burn");
         burn.removeOnAttack = true;
         burn.partner = partner;
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         slime.ApplyDamage(1f, new List<StatusEffect> { burn });
         Assert.Contains(burn, slime.effect_data);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.DoesNotContain(burn, slime.effect_data);
         Assert.True(burn == null && partner == null);
         Play.NoErrors();
@@ -50,9 +50,9 @@ public class RuleTests
         p.mExp[Actor.Element.WATER] = 20f;
         p.mExp[Actor.Element.AIR] = 6f;
         p.mExp[Actor.Element.EARTH] = 6f;
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.Equal(2, p.mLevels[Actor.Element.WATER]);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.Equal(3, p.mLevels[Actor.Element.WATER]);
         Assert.Equal((float)System.Math.Pow(3 / 0.2, 1.05), p.mExpNeeded[Actor.Element.WATER], 3);
         Assert.Equal(1.5f * 0.9f * 0.9f, dash.maxCooldown, 4);
@@ -73,11 +73,11 @@ public class RuleTests
         Play.Press("Dash");
         Play.Wait(0.5f);
         Play.SetStat(p, Actor.StatType.SPEED, 999f);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.Equal(300f, Play.Stat(p, Actor.StatType.SPEED));
         Play.Wait(1.1f);
         Play.SetStat(p, Actor.StatType.SPEED, 999f);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.Equal(999f, Play.Stat(p, Actor.StatType.SPEED));
 
         Ability zenith = Play.Get<Ability>(p, "zenith_ability_clone");
@@ -99,7 +99,7 @@ public class RuleTests
         LevelGenerator generator = LevelGenerator.Instance;
         Room Place(string path, Vector2 cell, int spawns)
         {
-            Room room = Object.Instantiate((GameObject)Resources.Load(path), new Vector3(cell.x * 32, cell.y * 18, 0), Quaternion.identity).GetComponent<Room>();
+            Room room = Object.Instantiate((GameObject)Resources.Load(path), new Vector3(cell.x * GameAssets.CELL_WIDTH, cell.y * GameAssets.CELL_HEIGHT, 0), Quaternion.identity).GetComponent<Room>();
             room.mUpperLeftCoord = cell;
             room.mDoorSpawns = room.mDoorSpawns.Take(spawns).ToArray();
             foreach (Vector2 c in room.mLocalCoords)
@@ -119,13 +119,13 @@ public class RuleTests
         Assert.Equal(Door.door_dir.WEST, partner.GetComponent<Door>().dir);
         Assert.Same(door, partner.GetComponent<Door>().mPartner);
         GameObject lost = west.mDoorSpawns.Single(s => s.GetComponent<Door>().dir == Door.door_dir.NORTH).GetComponent<Door>().mPartner;
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.True(lost == null);
         west.UpdateNeighborCount();
         Assert.Equal(2, west.neighbor_count);
 
         Room pair = Place("Prefabs/Rooms/Small Room", new Vector2(30, 0), 2);
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         Assert.Equal(1f, pair.door_chance);
         Assert.All(pair.mDoorSpawns, s => Assert.NotNull(s.GetComponent<Door>().mPartner));
         Play.NoErrors();
@@ -216,7 +216,7 @@ public class RuleTests
     {
         Play.StartRun(1);
         Slime slime = Spawn<Slime>(Enemy("Slime"), new Vector3(10, 10, 0));
-        Play.Wait(0.02f);
+        Play.Wait(Engine.FIXED_STEP);
         slime.ApplyKnockback(5f, Vector2.zero);
         Assert.NotEqual("CROWD_CONTROLLED", Play.Get<object>(slime, "mState").ToString());
         slime.ApplyKnockback(15f, new Vector2(10, 9));
