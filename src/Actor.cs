@@ -96,7 +96,7 @@ public class Actor : MonoBehaviour, IEffectable
         effect_data.Add(effect);
         if (effect.EffectParticles)
         {
-            GameObject p = GameObject.Instantiate(effect.EffectParticles, this.transform);
+            GameObject.Instantiate(effect.EffectParticles, this.transform);
             
         }
         if(effect.on_hit_effects.Length != 0)

@@ -77,9 +77,9 @@ public class LevelGenerator : MonoBehaviour
         dir_values.Add(Door.door_dir.SOUTH, new Vector2(0, -1));
         dir_values.Add(Door.door_dir.WEST, new Vector2(-1, 0));
 
-        roomObjects = Resources.LoadAll<GameObject>("Prefabs/Rooms") as GameObject[];
+        roomObjects = Resources.LoadAll<GameObject>("Prefabs/Rooms");
 
-        mEnemyResources = Resources.LoadAll<GameObject>("Prefabs/Enemies/Stage_01/Objects") as GameObject[];
+        mEnemyResources = Resources.LoadAll<GameObject>("Prefabs/Enemies/Stage_01/Objects");
 
         // Room count grows with depth; at level_count 1 this is Range(8, 11), giving 8 to 10
         // rooms, and at level 4 Range(11, 16).
@@ -104,9 +104,8 @@ public class LevelGenerator : MonoBehaviour
     //Initial Player Spawn
     void SpawnPlayer() {
         GameObject cur_cam = Instantiate(cam);
-        GameObject astar_grid = Instantiate(astar);
-        GameObject p = Instantiate(current_char);
-        player_ref = p;
+        Instantiate(astar);
+        player_ref = Instantiate(current_char);
         player_ref.transform.position = new Vector3(0,0,0);
         player_ref.GetComponent<Player>().mVirtualCam = cur_cam.GetComponent<CinemachineVirtualCamera>();
         player_ref.GetComponent<Player>().mVirtualCam.Follow = player_ref.transform;
@@ -121,7 +120,7 @@ public class LevelGenerator : MonoBehaviour
         if (player_ref == null){return;}
         //Else we are in the dungeon so load and prepare variables accordingly
         GameObject cur_cam = Instantiate(cam);
-        GameObject astar_grid = Instantiate(astar);
+        Instantiate(astar);
         player_ref.transform.position = new Vector3(0,0,0);
         player_ref.GetComponent<Player>().mVirtualCam = cur_cam.GetComponent<CinemachineVirtualCamera>();
         player_ref.GetComponent<Player>().mVirtualCam.Follow = player_ref.transform;

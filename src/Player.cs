@@ -605,7 +605,7 @@ public class Player : Actor
                 mAttackLength = mAttackLengthReset;
                 var attackEff = Instantiate(mAttackEffect, gameObject.transform);
 
-                mVisualizerPos = gameObject.transform.position + ((Vector3)mAttackDir * 0.5f);
+                mVisualizerPos = gameObject.transform.position + mAttackDir * 0.5f;
                 mVisualizerAngle = Mathf.Atan2(mAttackDir.y, mAttackDir.x) * Mathf.Rad2Deg;
                 mVisualizerScale = new Vector3(1, mStats[StatType.ATTACK_RANGE]);
 
